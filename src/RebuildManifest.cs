@@ -214,10 +214,10 @@ namespace Restore2
 			string df = "Instance";
 			string pf = "ProviderSettings";
 			
-			// The share root is the part before the last "\Gartelix". For example,
-			// "\\srv\share\Gartelix\PC1" gives "\\srv\share". If "\Gartelix" is missing, lastIdx
+			// The share root is the part before the last "Gartelix" folder. For example,
+			// "\\srv\share\Gartelix\PC1" gives "\\srv\share". If that folder is missing, lastIdx
 			// is -1 and Substring throws.
-			int lastIdx = fromdest.LastIndexOf("\\Gartelix");
+			int lastIdx = fromdest.LastIndexOf(Path.DirectorySeparatorChar + "Gartelix");
 			string shareDest = fromdest.Substring(0, lastIdx);
 			s.SaveSettingStr(pf, "dest", shareDest);
 			s.SaveSettingStr(pf, "InstanceID", id);
@@ -225,7 +225,7 @@ namespace Restore2
 			s.SaveSettingStr(pf, "EnvUserName", Environment.UserName);
 			// The last path segment is the job name. For "\\srv\share\Gartelix\PC1" that gives
 			// "PC1".
-			s.SaveSettingStr(pf, "usermachine", fromdest.Substring(fromdest.LastIndexOf("\\") + 1));
+			s.SaveSettingStr(pf, "usermachine", fromdest.Substring(fromdest.LastIndexOf(Path.DirectorySeparatorChar) + 1));
 						
 			s.SaveSettingStr(df, "Name", "Tanagra.FileCopy");
 			s.SaveSettingStr(df, "User Name", "Restore Temp");

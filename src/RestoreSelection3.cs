@@ -651,7 +651,7 @@ namespace Restore2
 						}
 						
 						// Filter no rule for uncheck rule in Quick Pick or check show all
-                        if (this.MatchFilter(x.item) || (mCheckBoxShowAll.Checked && mCheckBoxShowAll.Enabled))
+                        if (this.MatchFilter(x.item) || mCheckBoxShowAll.Checked)
 							mFileListView.Items.Add(x.item);	
 
 
