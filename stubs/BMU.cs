@@ -190,7 +190,7 @@ namespace Tanagra.BMU.Tools
 		private ProgressBar mProgressBar = new ProgressBar();
 		private Button mCancelButton = new Button();
 		private bool mAborting = false;
-		private bool mEnded = false;
+		private ArrayList mPending = new ArrayList();
 
 		public ProgressWindow()
 		{
@@ -232,8 +232,6 @@ namespace Tanagra.BMU.Tools
 
 		public void End()
 		{
-			lock (this)
-				mEnded = true;
 			Post(new MethodInvoker(Close));
 		}
 
@@ -243,19 +241,22 @@ namespace Tanagra.BMU.Tools
 			{
 				if (IsHandleCreated)
 					BeginInvoke(method);
+				else
+					mPending.Add(method);
 			}
 		}
 
 		/// <summary>
-		/// An End that came before the window was up closes it now.
+		/// Calls that came before the window was up, an End among them, take effect now.
 		/// </summary>
 		protected override void OnShown(EventArgs e)
 		{
 			base.OnShown(e);
 			lock (this)
 			{
-				if (mEnded)
-					Close();
+				foreach (MethodInvoker method in mPending)
+					method();
+				mPending.Clear();
 			}
 		}
 	}

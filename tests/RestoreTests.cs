@@ -102,6 +102,7 @@ namespace Restore2.Tests
 				Wizard.Get<RadioButton>(page, "mUserSelectRadioBtn").Checked = true;
 				Wizard.Set(page, "mUserSelectedRestorePath", Path.Combine(wizard.Root, "chosen"));
 
+				string progress = null;
 				Timer cancel = new Timer();
 				cancel.Interval = 300;
 				cancel.Tick += delegate
@@ -109,13 +110,17 @@ namespace Restore2.Tests
 					foreach (Form form in new ArrayList(Application.OpenForms))
 						if (form is Tanagra.BMU.RestoreProgressWindow)
 							foreach (Control control in form.Controls)
-								if (control.Text == "Cancel")
+								if (control is Label)
+									progress = control.Text;
+								else if (control.Text == "Cancel")
 									((Button)control).PerformClick();
 				};
 				cancel.Start();
 				wizard.Next();
 				cancel.Stop();
 				Assert.Same(page, wizard.Current);
+				Assert.StartsWith("Restoring ", progress);
+				Assert.EndsWith("pipe.txt", progress);
 
 				File.WriteAllText(pipe, "x");
 				Wizard.Pump(500);
