@@ -239,10 +239,17 @@ namespace Tanagra.BMU.Tools
 		{
 			lock (this)
 			{
-				if (IsHandleCreated)
-					BeginInvoke(method);
-				else
+				if (!IsHandleCreated)
 					mPending.Add(method);
+				else
+					try
+					{
+						BeginInvoke(method);
+					}
+					catch (InvalidOperationException)
+					{
+						// The window closed in the meantime, on a Cancel: nothing is left to update.
+					}
 			}
 		}
 

@@ -122,7 +122,8 @@ namespace Restore2.Tests
 				Assert.StartsWith("Restoring ", progress);
 				Assert.EndsWith("pipe.txt", progress);
 
-				File.WriteAllText(pipe, "x");
+				// Opening the pipe's other end lets the waiting read go on; a write could fault once it is done.
+				File.OpenWrite(pipe).Close();
 				Wizard.Pump(500);
 				Assert.Equal(1, Directory.GetFiles(Path.Combine(wizard.Root, "chosen"), "*", SearchOption.AllDirectories).Length);
 			}
