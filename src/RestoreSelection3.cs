@@ -628,9 +628,9 @@ namespace Restore2
 					DoRefreshFiles();
 				}
 
-				mFileListView.BeginUpdate();
-				mFileListView.Items.Clear();
-				mFileListView.SelectedItems.Clear();
+				this.Invoke(new MethodInvoker(mFileListView.BeginUpdate));
+				this.Invoke(new MethodInvoker(mFileListView.Items.Clear));
+				this.Invoke(new MethodInvoker(mFileListView.SelectedItems.Clear));
 
 				j = mRecoverableFiles.Count;
 
@@ -652,7 +652,7 @@ namespace Restore2
 						
 						// Filter no rule for uncheck rule in Quick Pick or check show all
                         if (this.MatchFilter(x.item) || mCheckBoxShowAll.Checked)
-							mFileListView.Items.Add(x.item);	
+							this.Invoke(new MethodInvoker(delegate { mFileListView.Items.Add(x.item); }));
 
 
                         cb.SetText(string.Format("Reading files: {0}/{1}", i++, j));
@@ -679,7 +679,7 @@ namespace Restore2
 			}
 			finally
 			{
-				mFileListView.EndUpdate();
+				this.Invoke(new MethodInvoker(mFileListView.EndUpdate));
 				Cursor.Current = Cursors.Default;
 				if (cb != null) cb.End();
 			}
