@@ -651,7 +651,7 @@ namespace Restore2
 						}
 						
 						// Filter no rule for uncheck rule in Quick Pick or check show all
-                        if (this.MatchFilter(x.item) || mCheckBoxShowAll.Checked)
+                        if (this.MatchFilter(x.item) || (mCheckBoxShowAll.Checked && this.FilterByMatchString(x.item.SubItems[0].Text)))
 							this.Invoke(new MethodInvoker(delegate { mFileListView.Items.Add(x.item); }));
 
 

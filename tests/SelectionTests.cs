@@ -37,6 +37,11 @@ namespace Restore2.Tests
 				Assert.False(showAll.Enabled);
 				Assert.Equal(@"bob.txt@C:\Docs\Letters cat.jpg@C:\Photos data.bin@C:\Other old.bin@C:\Docsx report.txt@(1 version ago) report.txt@C:\Docs todo.txt@C:\Other",
 					Wizard.Listed(page));
+
+				// Show All lifts the rules, not the name box.
+				Wizard.Get<TextBox>(page, "mFileNameTextBox").Text = "repo";
+				Wizard.Get<Button>(page, "mSearchButton").PerformClick();
+				Assert.Equal(@"report.txt@(1 version ago) report.txt@C:\Docs", Wizard.Listed(page));
 			}
 		}
 
