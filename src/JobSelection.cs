@@ -165,7 +165,14 @@ namespace Restore2
 				{
 					foreach (string cfg in configFiles)
 					{
-						LoadInstance(cfg);
+						try
+						{
+							LoadInstance(cfg);
+						}
+						catch (Exception e)
+						{
+							DBG.ERROR(e.ToString());
+						}
 					}
 				}
 				else
@@ -184,9 +191,9 @@ namespace Restore2
 			XMLSettings.Settings cfg = new XMLSettings.Settings("Controller", instanceFile);
 			DBG.INFO("Found Instance: " + cfg.GetSettingStr("Instance", "User Name", "<unknown>"));
 
-			// A file without an ID gets the all-zero Guid string, so several such jobs would share
-			// one provider cache key.
-			string id = cfg.GetSettingStr("Instance", "ID", Guid.Empty.ToString());
+			// A file without an ID is known by its path, so each such job keeps its own provider
+			// cache key.
+			string id = cfg.GetSettingStr("Instance", "ID", instanceFile);
 			string name = cfg.GetSettingStr("Instance", "User Name", "<unknown>");
 			JobListItem item = new JobListItem(name, id, cfg);
 

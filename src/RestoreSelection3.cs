@@ -1489,7 +1489,14 @@ namespace Restore2
 				if (instanceFiles.Length > 0)
 				{
 					foreach (string f in instanceFiles)
-						LoadInstance(f);
+						try
+						{
+							LoadInstance(f);
+						}
+						catch (Exception e)
+						{
+							DBG.ERROR(e.ToString());
+						}
 				}
 				else
 					DBG.INFO("No provider instances found");
@@ -1505,7 +1512,7 @@ namespace Restore2
 			XMLSettings.Settings p = new XMLSettings.Settings("Controller",instanceFile);
 			DBG.INFO("Found Instance: " + p.GetSettingStr("Instance","User Name","<unknown>"));
 
-			string instanceId = p.GetSettingStr("Instance", "ID", Guid.Empty.ToString());
+			string instanceId = p.GetSettingStr("Instance", "ID", instanceFile);
 			string userName = p.GetSettingStr("Instance", "User Name", "<unknown>");
 			string name = p.GetSettingStr("Instance", "Name", "<unknown>");
 			string providerTypeId = p.GetSettingStr("Instance", "ProviderTypeID", "<unknown>");

@@ -13,20 +13,28 @@ namespace Restore2.Tests
 		{
 			using (Wizard wizard = new Wizard())
 			{
-				wizard.AddJob(Wizard.JobId, "Docs", Path.Combine(wizard.Root, "backups"), "pc1");
+				// Neither job file has an ID.
+				wizard.AddJob(null, "Docs", Path.Combine(wizard.Root, "backups"), "pc1");
+				wizard.AddJob(null, "Laptop", Path.Combine(wizard.Root, "backups"), "pc2");
 				wizard.AddFile("C/Docs/report.txt;1", "first draft", new System.DateTime(2026, 1, 5));
+				wizard.AddFile("../pc2/C/Notes/plan.txt;1", "plan", new System.DateTime(2026, 1, 6));
 				wizard.Start();
 				Wizard.Call(wizard.Current, "mBackupJobRestoreLinkLabel_LinkClicked", null, null);
 				JobSelection jobs = Assert.IsType<JobSelection>(wizard.Current);
 				ListBox list = Wizard.Get<ListBox>(jobs, "mInstancesListBox");
-				Assert.Equal("Docs", list.Items[0].ToString());
+				Assert.Equal(2, list.Items.Count);
 
 				wizard.Next();
 				Assert.Same(jobs, wizard.Current);
 
-				list.SelectedIndex = 0;
+				list.SelectedIndex = list.FindStringExact("Docs");
 				wizard.Next();
 				Assert.Equal(@"report.txt@C:\Docs", Wizard.Listed(Assert.IsType<RestoreSelection3>(wizard.Current)));
+
+				wizard.Back();
+				list.SelectedIndex = list.FindStringExact("Laptop");
+				wizard.Next();
+				Assert.Equal(@"plan.txt@C:\Notes", Wizard.Listed(Assert.IsType<RestoreSelection3>(wizard.Current)));
 			}
 		}
 

@@ -95,10 +95,13 @@ namespace Restore2.Tests
 			get { return Frame.Current; }
 		}
 
+		/// <summary>
+		/// A null id leaves the ID setting out.
+		/// </summary>
 		public void AddJob(string id, string userName, string dest, string userMachine)
 		{
-			File.WriteAllText(Path.Combine(Instances, id + ".xml"), string.Format(
-				"<Controller><Section name=\"Instance\"><Setting name=\"ID\" value=\"{0}\"/>" +
+			File.WriteAllText(Path.Combine(Instances, (id ?? userName) + ".xml"), string.Format(
+				"<Controller><Section name=\"Instance\">" + (id == null ? "" : "<Setting name=\"ID\" value=\"{0}\"/>") +
 				"<Setting name=\"User Name\" value=\"{1}\"/><Setting name=\"Name\" value=\"Tanagra.HardDisk\"/>" +
 				"<Setting name=\"ProviderTypeID\" value=\"{2}\"/></Section><Section name=\"ProviderSettings\">" +
 				"<Setting name=\"dest\" value=\"{3}\"/><Setting name=\"usermachine\" value=\"{4}\"/></Section></Controller>",
