@@ -111,28 +111,33 @@ namespace Restore2
 		
 		public override bool GoNextPage()
 		{
+			// Without a rebuilt store there is nothing to list.
+			if (((Hashtable)Frame.Tag)["provider"] == null)
+				return false;
 			Go(typeof(RestoreSelection3));
 			return true;
 
 		}
 
 		/// <summary>
-		/// The rebuild runs on the UI thread, so the page does not respond until it returns. The
-		/// completion text is shown even when DoRebuildManifest returns false.
+		/// The rebuild runs on the UI thread, so the page does not respond until it returns; the
+		/// wait text is painted before it starts.
 		/// </summary>
 		private void mRebuildButton_Click(object sender, System.EventArgs e)
 		{
 			mStatusLabel.Text = "Starting rebuild index, please wait...";
+			mStatusLabel.Refresh();
 
-			DoRebuildManifest();
-
-			mStatusLabel.Text = "Rebuild index completed. Press 'Next' to continue.";
+			if (DoRebuildManifest())
+				mStatusLabel.Text = "Rebuild index completed. Press 'Next' to continue.";
+			else
+				mStatusLabel.Text = "Rebuild index failed. Check the backup location and try again.";
 		}
 
 		/// <summary>
 		/// Builds the provider for the chosen store and connects it. On success it stores the
-		/// provider in appData["provider"] and returns true. Any exception returns false and leaves
-		/// "provider" unchanged.
+		/// provider in appData["provider"] and returns true. Any exception returns false and
+		/// removes "provider", so Next does not go on with an earlier store.
 		/// </summary>
 		private bool DoRebuildManifest()
 		{
@@ -145,8 +150,10 @@ namespace Restore2
 				appData["provider"] = provider;
 				return true;
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
+				DBG.ERROR(e.ToString());
+				appData.Remove("provider");
 				return false;
 			}
 		}

@@ -97,7 +97,9 @@ namespace Restore2.Tests
 				wizard.Frame.Go(typeof(RebuildManifest));
 				Wizard.Get<Button>(wizard.Current, "mRebuildButton").PerformClick();
 				Assert.False(wizard.AppData.ContainsKey("provider"));
-				Assert.Equal("Rebuild index completed. Press 'Next' to continue.", Wizard.Get<Label>(wizard.Current, "mStatusLabel").Text);
+				Assert.Equal("Rebuild index failed. Check the backup location and try again.", Wizard.Get<Label>(wizard.Current, "mStatusLabel").Text);
+				wizard.Next();
+				Assert.IsType<RebuildManifest>(wizard.Current);
 			}
 		}
 
