@@ -612,7 +612,7 @@ namespace Restore2
 		private void DoSearchProc(object status)
 		{
 			// Refresh selected filter
-			RefreshSelectedFilter();
+			this.Invoke(new MethodInvoker(RefreshSelectedFilter));
 			
 			IProgressCallback cb = status as IProgressCallback;
 			ArrayList files = new ArrayList();
@@ -651,8 +651,10 @@ namespace Restore2
 						}
 						
 						// Filter no rule for uncheck rule in Quick Pick or check show all
-                        if (this.MatchFilter(x.item) || (mCheckBoxShowAll.Checked && this.FilterByMatchString(x.item.SubItems[0].Text)))
-							this.Invoke(new MethodInvoker(delegate { mFileListView.Items.Add(x.item); }));
+                        // The filters read the page's controls, so they run on the UI thread too.
+						this.Invoke(new MethodInvoker(delegate {
+							if (this.MatchFilter(x.item) || (mCheckBoxShowAll.Checked && this.FilterByMatchString(x.item.SubItems[0].Text)))
+								mFileListView.Items.Add(x.item); }));
 
 
                         cb.SetText(string.Format("Reading files: {0}/{1}", i++, j));
@@ -672,10 +674,14 @@ namespace Restore2
 			catch(Exception ex)
 			{
 				DBG.ERROR(ex.ToString());
-                if (MessageBox.Show(this, "An error occurred while scanning the backup.  Continue scanning?",
+				DialogResult answer = DialogResult.OK;
+				this.Invoke(new MethodInvoker(delegate {
+                answer = MessageBox.Show(this, "An error occurred while scanning the backup.  Continue scanning?",
                     "Error",
-                    MessageBoxButtons.OKCancel, MessageBoxIcon.Stop) != DialogResult.OK)
-				throw;
+                    MessageBoxButtons.OKCancel, MessageBoxIcon.Stop); }));
+				// A throw here, on the search thread, would end the program.
+				if (answer != DialogResult.OK)
+					return;
 			}
 			finally
 			{

@@ -109,6 +109,19 @@ namespace Restore2.Tests
 		}
 
 		[Fact]
+		public void AVersionThatCannotBeReadIsReportedAndTheWizardGoesOn()
+		{
+			using (Wizard wizard = Wizard.WithJob())
+			{
+				wizard.AddFile("C/Docs/draft.txt;x", "draft", new System.DateTime(2026, 3, 5));
+				RestoreSelection3 page = wizard.OpenJob();
+				Assert.Same(page, wizard.Current);
+				// Once for the job in the "Restore files from" list, once for the job picked.
+				Assert.Equal(new object[] { "Error", "Error" }, wizard.Messages.ToArray());
+			}
+		}
+
+		[Fact]
 		public void AnEnabledMyComputerRuleShowsOnlyItselfAndEveryFile()
 		{
 			using (Wizard wizard = Wizard.WithJob())
