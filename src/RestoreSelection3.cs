@@ -1326,7 +1326,7 @@ namespace Restore2
 			if (!DesignMode)
 			{
 				BinaryServerFormatterSinkProvider serverProv = new BinaryServerFormatterSinkProvider();
-				serverProv.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+				serverProv.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 
                 BinaryClientFormatterSinkProvider clientProv = new BinaryClientFormatterSinkProvider();
 
