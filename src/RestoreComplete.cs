@@ -204,9 +204,9 @@ namespace Restore2
 				s = string.Format("Your files have been restored to '{0}'.", path);
 				
 				// The link covers the quoted path, the closing quote and the period. For path
-				// "C:\R" (length 4), s has length 38 and the area starts at 38-7=31, the opening
-				// quote.
-				linkLabel1.LinkArea = new LinkArea(s.Length-(path.Length+3), s.Length);
+				// "C:\R" (length 4), s has length 40 and the area is its last 7 characters, from
+				// 33, the opening quote.
+				linkLabel1.LinkArea = new LinkArea(s.Length-(path.Length+3), path.Length+3);
 				
 				linkLabel1.Text = s;
 			}

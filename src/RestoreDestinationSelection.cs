@@ -38,6 +38,7 @@ namespace Restore2
 
         private Tanagra.BMU.BusinessLogic.RestoreCommand mRestoreCommand = null;
         private Tanagra.BMU.RestoreProgressWindow mRestoreProgress = null;
+        private bool mRestoreFailed = false;
 
         private string mUserSelectedRestorePath = null;
         /// <summary>
@@ -63,7 +64,7 @@ namespace Restore2
        
         /// <summary>
         /// Returns false, keeping the wizard on this page, when no folder was chosen or the restore
-        /// was cancelled. It navigates to RestoreComplete only after DoRestore succeeds.
+        /// was cancelled or failed. It navigates to RestoreComplete only after DoRestore succeeds.
         /// </summary>
         public override bool GoNextPage()
         {
@@ -104,7 +105,7 @@ namespace Restore2
                Go( typeof(RestoreComplete));
             else
             {
-                //restore cancelled
+                //restore cancelled or failed
                 return false;
             }
 
@@ -261,10 +262,10 @@ namespace Restore2
                     //converting  /foo/test.txt  ->  /foo/test.<instance id>.txt
                     int loc = block_begun_service_path.LastIndexOf(".");
                     // The check is loc > 0 rather than >= 0, so a path whose only dot is at index
-                    // 0 is treated as having no extension. Example: "C_\foo\test.txt" with id 7
-                    // becomes "C_\foo\test.7.txt", and with no dot "C_\foo\test" becomes
-                    // "C_\foo\test.7".
-                    if (loc > 0)
+                    // 0 is treated as having no extension, and so is a dot in a folder name.
+                    // Example: "C_\foo\test.txt" with id 7 becomes "C_\foo\test.7.txt", and with
+                    // no dot "C_\a.b\test" becomes "C_\a.b\test.7".
+                    if (loc > 0 && loc > block_begun_service_path.LastIndexOfAny(new char[] { '\\', '/' }))
                     {
                         base_path = block_begun_service_path.Substring(0, loc + 1);
                         extra_path = block_begun_service_path.Substring(loc);
@@ -291,8 +292,8 @@ namespace Restore2
             // remove the duplicate base path
             string root_path = null;
             // Shrinks root_path, one backslash segment at a time, to the longest common directory
-            // prefix of all selected paths. Example: "C_\a\b\x" and "C_\a\c\y" give "C_\a". The
-            // comparison is by string prefix, so "C_\ab" still matches a root of "C_\a".
+            // prefix of all selected paths. Example: "C_\a\b\x" and "C_\a\c\y" give "C_\a". A
+            // root matches only up to a backslash, so "C_\ab" does not match a root of "C_\a".
             foreach (string p in selected_paths.Keys)
             {
                 RestoreItem item = (RestoreItem)selected_paths[p];
@@ -306,7 +307,7 @@ namespace Restore2
                 }
                 else
                 {
-                    while (root_path.Length > 0 && !item.Path.StartsWith(root_path))
+                    while (root_path.Length > 0 && !item.Path.StartsWith(root_path + "\\"))
                     {
                         int loc = root_path.LastIndexOf("\\");
                         if (loc > 0)
@@ -364,7 +365,8 @@ namespace Restore2
             DialogResult dr = mRestoreProgress.ShowDialog();
 
             // A Cancel result counts as a user cancel only when the window reports it. A Cancel
-            // caused by Notify closing the window falls through as success.
+            // caused by Notify closing the window falls through as success, unless the command
+            // reported an Error.
             if (dr == DialogResult.Cancel && mRestoreProgress.GetUserCancel()) 
             {
                 // user cancelled, so do cleanup, otherwise the command will do it
@@ -375,15 +377,18 @@ namespace Restore2
                 {
                     //cancel the restore until the command has a chance
                     //to notify us of abort, or completion
-                    mRestoreCommand.Cancel();
+                    if (mRestoreCommand != null)
+                        mRestoreCommand.Cancel();
                     
                     //destroy progress window
                     mRestoreProgress.Dispose();
 
                 }
              }
+             else
+                 mRestoreProgress.Dispose();
 
-             if (cancelled_from_inner_progress_bar == false && user_proceeded_to_restore != false)
+             if (cancelled_from_inner_progress_bar == false && user_proceeded_to_restore != false && !mRestoreFailed)
              {
                  // success!
                  return true; // all done, and no retry needed.
@@ -406,7 +411,10 @@ namespace Restore2
             if (args.Type == ProgressEventType.Completed
                 || args.Type == ProgressEventType.Error)
             {
-                mRestoreProgress.Close();
+                mRestoreFailed = args.Type == ProgressEventType.Error;
+                // Closed on the UI thread, inside ShowDialog, even when the command ends before
+                // the window is shown.
+                this.Invoke(new MethodInvoker(mRestoreProgress.Close));
 
                 lock(this)
                 {

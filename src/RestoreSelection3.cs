@@ -193,7 +193,15 @@ namespace Restore2
 				if(this.mOriginalRadioBtn.Checked)
 					frameSettings["destination_folder"] = string.Empty;
 				else
+				{
+					// With no folder chosen yet the browser is opened; dismissing it keeps the
+					// wizard on this page.
+					if (mUserSelectedRestorePath == null)
+						DoSelectFolder();
+					if (mUserSelectedRestorePath == null)
+						return false;
 					frameSettings["destination_folder"] = mUserSelectedRestorePath;
+				}
 			}
 
 
@@ -1698,7 +1706,7 @@ namespace Restore2
 					string sPathWrkStrg = sPath + ".";
 					string sExt = "";
 					int index = sPath.LastIndexOf(".");
-					if (index > 0)
+					if (index > 0 && index > sPath.LastIndexOfAny(new char[] { '\\', '/' }))
 					{
 						sPathWrkStrg = sPath.Substring(0,index+1);
 						sExt = sPath.Substring(index);
@@ -1755,6 +1763,7 @@ namespace Restore2
             DialogResult progressResult = mRestoreProgress.ShowDialog();
             if (progressResult == DialogResult.Cancel && mRestoreProgress.GetUserCancel())
                 bUserCancel = true;
+            mRestoreProgress.Dispose();
 
 			if (!bUserCancel && bCommandRun != false)
 			{

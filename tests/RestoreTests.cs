@@ -81,11 +81,46 @@ namespace Restore2.Tests
 			{
 				RestoreSelection3 page = wizard.OpenJob();
 				Select(page, "bob.txt");
-				// What the folder browser's OK leaves behind.
 				Wizard.Get<RadioButton>(page, "mUserSelectRadioBtn").Checked = true;
+				// No folder yet: Next opens the folder browser, and dismissing it stays.
+				wizard.Next();
+				Assert.Same(page, wizard.Current);
+				Assert.Equal(1, wizard.Messages.Count);
+
+				// What the folder browser's OK leaves behind.
 				Wizard.Set(page, "mUserSelectedRestorePath", Path.Combine(wizard.Root, "chosen"));
 				wizard.Next();
 				Assert.Equal("dear bob", File.ReadAllText(Path.Combine(wizard.Root, "chosen/C_/Docs/Letters/bob.txt")));
+			}
+		}
+
+		[Fact]
+		public void TheDestinationPageWritesBelowTheChosenFolderFromTheCommonRoot()
+		{
+			using (Wizard wizard = Wizard.WithJob())
+			{
+				RestoreSelection3 page = wizard.OpenJob();
+				Wizard.Get<CheckBox>(page, "mCheckBoxShowAll").Checked = true;
+				Wizard.Get<Button>(page, "mSearchButton").PerformClick();
+				Hashtable byName = new Hashtable();
+				foreach (ListViewItem item in Wizard.Get<ListView>(page, "mFileListView").Items)
+					byName[item.Text] = item.Tag;
+				// With backslashes between folders, as the store's paths have them on Windows.
+				ArrayList items = new ArrayList();
+				foreach (string name in new string[] { "old.bin", "bob.txt" })
+				{
+					RestoreItem listed = (RestoreItem)byName[name];
+					items.Add(new RestoreItem(listed.Provider, listed.Path.Replace('/', '\\'), listed.Instance));
+				}
+				wizard.AppData["restore_item_list"] = (RestoreItem[])items.ToArray(typeof(RestoreItem));
+				wizard.Frame.Go(typeof(RestoreDestinationSelection));
+				Wizard.Get<RadioButton>(wizard.Current, "mUserSelectRadioBtn").Checked = true;
+				Wizard.Set(wizard.Current, "mUserSelectedRestorePath", Path.Combine(wizard.Root, "chosen"));
+				wizard.Next();
+				Assert.IsType<RestoreComplete>(wizard.Current);
+				// C:\Docsx is not below C:\Docs\Letters nor C:\Docs, so the common root is C:.
+				Assert.Equal("dear bob", File.ReadAllText(Path.Combine(wizard.Root, "chosen/Docs/Letters/bob.txt")));
+				Assert.Equal("old", File.ReadAllText(Path.Combine(wizard.Root, "chosen/Docsx/old.bin")));
 			}
 		}
 

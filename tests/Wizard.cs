@@ -17,7 +17,8 @@ namespace Restore2.Tests
 {
 	/// <summary>
 	/// The wizard's window as Program starts it, with a backup store, job files and rules to read, and
-	/// a timer that answers message boxes (their captions are kept in Messages).
+	/// a timer that answers message boxes and dismisses folder browsers (their captions are kept in
+	/// Messages).
 	/// </summary>
 	public class Wizard : IDisposable
 	{
@@ -207,7 +208,7 @@ namespace Restore2.Tests
 		{
 			foreach (Form form in new ArrayList(Application.OpenForms))
 			{
-				if (form.GetType().Name == "MessageBoxForm")
+				if (form.GetType().Name == "MessageBoxForm" || form.GetType().Name == "DialogForm")
 				{
 					Messages.Add(form.Text);
 					form.Close();
