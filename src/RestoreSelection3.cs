@@ -1140,6 +1140,7 @@ namespace Restore2
 				if (itemWidth > result)
                     result = itemWidth;	
 			}
+			g.Dispose();
 			return result + 20;
 		}
 
@@ -1174,9 +1175,12 @@ namespace Restore2
 										ProcessingRules.TypeRow[] typeRow = fileTypR.GetTypeRows();
 										if(typeRow.Length > 0)
 										{
-											sparceType = new string[typeRow.Length];
+											// Added to the types of earlier rows.
+											string[] types = new string[sparceType.Length + typeRow.Length];
+											sparceType.CopyTo(types, 0);
 											for(int i = 0; i < typeRow.Length; i++)
-												sparceType[i] = typeRow[i].Type_text;
+												types[sparceType.Length + i] = typeRow[i].Type_text;
+											sparceType = types;
 										}
 									}
 								}
@@ -1574,6 +1578,7 @@ namespace Restore2
 				fileCount++;
 				totalSize += ((RestoreItem)item.Tag).Instance.Length;
 			}
+			mbSelectAll = false;
 
 			mFileSummary.Text = fileCount + " file" + (fileCount > 1 ? "s" : "") + " (" +
 				Tanagra.Utility.Formatter.BytesToKBMBGB(Convert.ToUInt64(totalSize)) + ")";
@@ -1890,7 +1895,7 @@ namespace Restore2
 		private void mQuickPickListTreeView_AfterCheck(object sender, System.Windows.Forms.TreeViewEventArgs e)
 		{
 			// UserInvoke for check all child nodes and don't check allchild's child
-			if (e.Action == TreeViewAction.ByMouse) userInvoke = e.Node;
+			if (e.Action == TreeViewAction.ByMouse || e.Action == TreeViewAction.ByKeyboard) userInvoke = e.Node;
 
 			// Check all child nodes
 			if (IsDescendent(userInvoke, e.Node))

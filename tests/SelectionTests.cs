@@ -86,8 +86,10 @@ namespace Restore2.Tests
 				Wizard.Get<Button>(page, "mSearchButton").PerformClick();
 				Assert.Equal(@"bob.txt@C:\Docs\Letters report.txt@(1 version ago) report.txt@C:\Docs", Wizard.Listed(page));
 
-				Uncheck(page, documents);
-				Assert.False(documents.Nodes[0].Checked || documents.Nodes[1].Checked);
+				// The space bar on the selected rule unchecks it and its types, as a click does.
+				tree.SelectedNode = documents;
+				Wizard.Call(tree, "OnKeyDown", new KeyEventArgs(Keys.Space));
+				Assert.False(documents.Checked || documents.Nodes[0].Checked || documents.Nodes[1].Checked);
 				Wizard.Get<Button>(page, "mSearchButton").PerformClick();
 				Assert.Equal("", Wizard.Listed(page));
 
