@@ -45,6 +45,7 @@ namespace Restore2
 		private bool mbSelectAll = false;
 		private RestoreCommand mRestoreCommand = null;
 		private RestoreProgressWindow mRestoreProgress = null;
+		private bool mRestoreFailed = false;
         private ProgressWindow progressWnd = null;
 		private ListViewColumnSorter lvwColumnSorter = null;
 		private ProviderEventHandler mNotifyHandler = null;
@@ -1770,7 +1771,7 @@ namespace Restore2
                 bUserCancel = true;
             mRestoreProgress.Dispose();
 
-			if (!bUserCancel && bCommandRun != false)
+			if (!bUserCancel && bCommandRun != false && !mRestoreFailed)
 			{
 				string message = null;
 				if (destinationFolder.Length > 0)
@@ -1788,8 +1789,11 @@ namespace Restore2
 		{
 			// Command complete, close the progress notifier.  We have to invoke, because this gets called from
 			// the restore thread.
-			if (args.Type == ProgressEventType.COMPLETE || args.Type == ProgressEventType.CANCEL)
+			if (args.Type == ProgressEventType.COMPLETE || args.Type == ProgressEventType.CANCEL || args.Type == ProgressEventType.Error)
+			{
+				mRestoreFailed = args.Type == ProgressEventType.Error;
 				this.Invoke(new MethodInvoker(mRestoreProgress.Close));
+			}
 		}
 		private void mFileNameTextBox_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
