@@ -234,41 +234,41 @@ namespace Restore2
             foreach(RestoreItem r in item_list )
             {
                 RestoreItem restoreItem = new RestoreItem(r.Provider, r.Path, r.Instance);
-                String block_begun_service_path = null;
+                String target_path = null;
                 // An empty destination means original locations, so drive letters stay. Otherwise
                 // "C:\a" becomes "C_\a" so it can sit below the destination folder as a plain
                 // subpath.
                 if (restore_path == String.Empty)
                 {
                     // restore to own location- no worries there.
-                    block_begun_service_path = restoreItem.Path;
+                    target_path = restoreItem.Path;
                 }
                 else // will be used in destination
-                    block_begun_service_path = restoreItem.Path.Replace(":", "_");
+                    target_path = restoreItem.Path.Replace(":", "_");
 
                 // The first item to claim a target path keeps it as is. Later items with the same
                 // path get their instance id inserted before the extension.
-                if (all_target_paths[block_begun_service_path] == null)
+                if (all_target_paths[target_path] == null)
                 {
-                    restoreItem.Path = block_begun_service_path;
+                    restoreItem.Path = target_path;
                     all_target_paths[restoreItem.Path] = restoreItem;
                     selected_paths[restoreItem.Path] = restoreItem;
                 }
                 else
                 {
-                    string base_path = block_begun_service_path + ".";
+                    string base_path = target_path + ".";
                     string extra_path = "";
 
                     //converting  /foo/test.txt  ->  /foo/test.<instance id>.txt
-                    int loc = block_begun_service_path.LastIndexOf(".");
+                    int loc = target_path.LastIndexOf(".");
                     // The check is loc > 0 rather than >= 0, so a path whose only dot is at index
                     // 0 is treated as having no extension, and so is a dot in a folder name.
                     // Example: "C_\foo\test.txt" with id 7 becomes "C_\foo\test.7.txt", and with
                     // no dot "C_\a.b\test" becomes "C_\a.b\test.7".
-                    if (loc > 0 && loc > block_begun_service_path.LastIndexOfAny(new char[] { '\\', '/' }))
+                    if (loc > 0 && loc > target_path.LastIndexOfAny(new char[] { '\\', '/' }))
                     {
-                        base_path = block_begun_service_path.Substring(0, loc + 1);
-                        extra_path = block_begun_service_path.Substring(loc);
+                        base_path = target_path.Substring(0, loc + 1);
+                        extra_path = target_path.Substring(loc);
                     }
 
                     restoreItem.Path = base_path + restoreItem.Instance.InstanceID.ToString() + extra_path;
@@ -278,13 +278,13 @@ namespace Restore2
 
                     // the item that first took this path gets its instance id
                     // added to its path as well
-                    if (selected_paths[block_begun_service_path] != null)
+                    if (selected_paths[target_path] != null)
                     {
-                        RestoreItem existing_path = (RestoreItem) selected_paths[block_begun_service_path];
-                        selected_paths.Remove(block_begun_service_path);
-                        existing_path.Path = base_path + existing_path.Instance.InstanceID.ToString() + extra_path;
-                        selected_paths[existing_path.Path] = existing_path;
-                        all_target_paths[existing_path.Path] = existing_path;
+                        RestoreItem existing_item = (RestoreItem) selected_paths[target_path];
+                        selected_paths.Remove(target_path);
+                        existing_item.Path = base_path + existing_item.Instance.InstanceID.ToString() + extra_path;
+                        selected_paths[existing_item.Path] = existing_item;
+                        all_target_paths[existing_item.Path] = existing_item;
                     }
                 }
             }
