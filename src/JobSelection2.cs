@@ -149,11 +149,10 @@ namespace Restore2
 							if (File.Exists(pathtomda))
 							{
 								DirectoryInfo providerDirInfo = new DirectoryInfo(providerDir);
-								string providerInstanceName = providerDirInfo.Name.ToString();
-								Guid gu = Guid.Empty;
+								string providerInstanceName = providerDirInfo.Name;
 								// The id is always Guid.Empty and settings are null. Only Name is
 								// read later, in GoNextPage.
-								JobListItem item = new JobListItem(providerInstanceName, gu.ToString(), null);
+								JobListItem item = new JobListItem(providerInstanceName, Guid.Empty.ToString(), null);
 								mInstancesListBox.Items.Add(item);
 							}
 						}

@@ -191,7 +191,6 @@ namespace Restore2
 			// GetTempFileName creates an empty file, and that file backs these throwaway "restore"
 			// settings.
 			string path = Path.GetTempFileName();
-			string fromdest = (string) appData["store_location"];
 
 			Settings s = new Settings("restore", path);
 
@@ -218,25 +217,22 @@ namespace Restore2
 			
 			Settings s = new Settings("restore", path);
 
-			string df = "Instance";
-			string pf = "ProviderSettings";
-			
 			// The share root is the part before the last "Gartelix" folder. For example,
 			// "\\srv\share\Gartelix\PC1" gives "\\srv\share". If that folder is missing, lastIdx
 			// is -1 and Substring throws.
 			int lastIdx = fromdest.LastIndexOf(Path.DirectorySeparatorChar + "Gartelix");
 			string shareDest = fromdest.Substring(0, lastIdx);
-			s.SaveSettingStr(pf, "dest", shareDest);
-			s.SaveSettingStr(pf, "InstanceID", id);
-			s.SaveSettingStr(pf, "UserLocalApplicationData", Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
-			s.SaveSettingStr(pf, "EnvUserName", Environment.UserName);
+			s.SaveSettingStr("ProviderSettings", "dest", shareDest);
+			s.SaveSettingStr("ProviderSettings", "InstanceID", id);
+			s.SaveSettingStr("ProviderSettings", "UserLocalApplicationData", Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
+			s.SaveSettingStr("ProviderSettings", "EnvUserName", Environment.UserName);
 			// The last path segment is the job name. For "\\srv\share\Gartelix\PC1" that gives
 			// "PC1".
-			s.SaveSettingStr(pf, "usermachine", fromdest.Substring(fromdest.LastIndexOf(Path.DirectorySeparatorChar) + 1));
+			s.SaveSettingStr("ProviderSettings", "usermachine", fromdest.Substring(fromdest.LastIndexOf(Path.DirectorySeparatorChar) + 1));
 						
-			s.SaveSettingStr(df, "Name", "Tanagra.FileCopy");
-			s.SaveSettingStr(df, "User Name", "Restore Temp");
-			s.SaveSettingStr(df, "ID", id);
+			s.SaveSettingStr("Instance", "Name", "Tanagra.FileCopy");
+			s.SaveSettingStr("Instance", "User Name", "Restore Temp");
+			s.SaveSettingStr("Instance", "ID", id);
 
 			return CreateProvider(s);
 		}

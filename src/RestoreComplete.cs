@@ -251,7 +251,7 @@ namespace Restore2
 			if (path.Length != 0 || linkLabel1.Enabled)
 			{
 				// The "explore" verb opens the folder in Explorer. The return code is not checked.
-				int ret = ShellExecuteA(0, "explore", path, null, null, SW_SHOWNORMAL);
+				ShellExecuteA(0, "explore", path, null, null, SW_SHOWNORMAL);
 			}
 		}
 

@@ -624,7 +624,6 @@ namespace Restore2
 			this.Invoke(new MethodInvoker(RefreshSelectedFilter));
 			
 			IProgressCallback cb = status as IProgressCallback;
-			ArrayList files = new ArrayList();
 			int i = 0, j = 0;
 			try
 			{
@@ -801,8 +800,7 @@ namespace Restore2
 					}
 					else
 					{
-						string itemExtension = null; 
-						itemExtension = item.Extension.Substring(1).ToLower();
+						string itemExtension = item.Extension.Substring(1).ToLower();
 												
 						if ((itemExtension != null) && (!".*".Equals(itemExtension)) && 
 							(fileName.ToLower().EndsWith(itemExtension)))
@@ -897,10 +895,8 @@ namespace Restore2
 			bool bMatchFilter = false;
 
 			RestoreItem restoreItem = (RestoreItem)item.Tag;
-			FileInstance fi = restoreItem.Instance;			
 			
 			string fileName = item.SubItems[0].Text;
-			string name = item.SubItems[1].Text;
 
 			bMatchFilter = FilterByMatchString(fileName) && FilterByQuickPickList(restoreItem.Path, fileName);
 
@@ -1032,8 +1028,7 @@ namespace Restore2
 			// Follow sparce file type
 			if (UserRuleDefine.Instance.HasFileTypeFilter(row.ID))
 			{	
-				string [] sparceType = new string[] {};	
-				string [] customizedRule = sparceType;
+				string [] customizedRule;
 
 				if (!row.IsApplicationIDNull())
 					// well-formated file
@@ -1064,7 +1059,7 @@ namespace Restore2
 			bool bBackupReturn = false;
 			if (mRules != null && instanceId != null)
 			{
-				foreach (DataRow r in mRules.ProcessingRule.Select("ProviderID = '" + EscapeFilterValue(instanceId.ToString()) + "'"))
+				foreach (DataRow r in mRules.ProcessingRule.Select("ProviderID = '" + EscapeFilterValue(instanceId) + "'"))
 				{				
 					ProcessingRules.ProcessingRuleRow row = (ProcessingRules.ProcessingRuleRow)r;
 					if (string.Compare(row.ID, sMyComputerDefaultRuleId, true) == 0)
@@ -1112,7 +1107,6 @@ namespace Restore2
 
 		private string GetRadioGroupValue(string groupName)
 		{
-			string checkValue = null;
 			foreach (ExplorerBarGroupItem group in explorerBar1.Groups)
 			{
 				if (group.Name.Equals(groupName))
@@ -1126,7 +1120,7 @@ namespace Restore2
 				}
 			}
 
-			return checkValue;
+			return null;
 		}
 
 		private int CalculateStrTypeWidths(Tanagra.Utility.FileTypeScanner.FileType[] fileTypes)
@@ -1154,11 +1148,9 @@ namespace Restore2
 
 			if (mRules != null)
 			{
-				foreach (ProcessingRules.ProcessingRuleRow r in mRules.ProcessingRule)
+				foreach (ProcessingRules.ProcessingRuleRow row in mRules.ProcessingRule)
 				{
-					ProcessingRules.ProcessingRuleRow row = (ProcessingRules.ProcessingRuleRow)r;
-					PathSpec[] p = null;
-					p = ProcessingRulesHelper.GetPathsForRule(row);
+					PathSpec[] p = ProcessingRulesHelper.GetPathsForRule(row);
 					if (row.Enabled && row.Action == "Include")
 					{
 						try
@@ -1197,9 +1189,6 @@ namespace Restore2
 										
 							foreach (ProcessingRules.PathRow path in row.GetPathRows())
 							{
-								bool includeSubFolders = !path.IssubfoldersNull() ? path.subfolders : false;
-                        
-								string pathType = String.Empty;
 								if (path.IsPath_textNull()) 
 									DBG.ERROR("Encountered a null path in rule: " + row.ID);
 								else
@@ -1242,7 +1231,6 @@ namespace Restore2
 			{
 				mRecoverableFiles.Clear();
 
-				PathSpec[] paths = null;
 				string[] fileExtensions = null;
 
 				if (mProvider != null)
@@ -1546,11 +1534,9 @@ namespace Restore2
 
 		private bool EnableRestore(string providerTypeId)
 		{
-			bool bRequireBackup = true;
 			string pathToSettings = Path.Combine(ConfigManager.Instance.PathToConfig("providers"), "RegisteredProviders.xml");
 			XMLSettings.Settings p = LoadRegisteredProviderSettings(pathToSettings);
-            bRequireBackup = Convert.ToBoolean(p.GetSettingStr(providerTypeId, "EnableRestore", bool.TrueString));
-			return bRequireBackup;
+            return Convert.ToBoolean(p.GetSettingStr(providerTypeId, "EnableRestore", bool.TrueString));
 		}
 
 		private XMLSettings.Settings LoadRegisteredProviderSettings(string pathToSettings)
@@ -1566,7 +1552,6 @@ namespace Restore2
 
 		private void mSelectAllLinkLabel_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
-			int selectIconCount = 0;			
 			long totalSize = 0;
 			long fileCount = 0;
 			mbSelectAll = true;
@@ -1667,7 +1652,7 @@ namespace Restore2
 			{
 				mUserSelectedPath = mFolderBrowserDialog.SelectedPath;
 				if(mUserSelectedPath.Length > 20)
-					mThisFolderLink.Text = mFolderBrowserDialog.SelectedPath.Substring(0, 20).ToString() + "...";
+					mThisFolderLink.Text = mFolderBrowserDialog.SelectedPath.Substring(0, 20) + "...";
 				else
 					mThisFolderLink.Text = mFolderBrowserDialog.SelectedPath;
 			}
@@ -1832,7 +1817,6 @@ namespace Restore2
 				mhtPath.Clear();
 				mhtExtension.Clear();
 
-				int nCount = mQuickPickListTreeView.GetNodeCount(false);
 				foreach (TreeNode node in mQuickPickListTreeView.Nodes)
 				{
 					if (node.Checked)
