@@ -1846,8 +1846,8 @@ namespace Restore2
 						continue;
 
 					// Get extensions for quickpicklist checked
-					int nClildNodeCount = node.Nodes.Count;
-					for(int i = 0; i < nClildNodeCount; i++)
+					int nChildNodeCount = node.Nodes.Count;
+					for(int i = 0; i < nChildNodeCount; i++)
 					{
 						TreeNode tmp = node.Nodes[i];
 						if (tmp.Checked)
